@@ -1,10 +1,10 @@
 #!/bin/bash
 # Builds the launcher and runs it under Mono, each test in a folder of its own.
 cd "$(dirname "$0")/.." && dotnet build src -o out -v q || exit 1
-p=0 f=0 c=全视画布.exe
+p=0 f=0 c=全视画布.exe k=$PWD/out/kernel32.so
 ok() { if [ "$2" = "$3" ]; then p=$((p+1)); else f=$((f+1)); printf 'FAIL %s\ngot:  %s\nwant: %s\n' "$1" "$2" "$3"; fi; }
 lay() { d=$(mktemp -d); cp out/EngineeringCanvasLauncher.exe $d; for s; do mkdir -p $d/$s; cp stubs/$c $d/$s; done; }
-run() { (cd /; mono $d/EngineeringCanvasLauncher.exe "$@"; echo "rc=$?"); }
+run() { (cd /; LD_PRELOAD=$k mono $d/EngineeringCanvasLauncher.exe "$@"; echo "rc=$?"); }
 
 lay 程序组件/PortableSidebarTool PortableSidebarTool
 ok start "$(run 'a"b' '' 'c d')" "dir: $d/程序组件/PortableSidebarTool
@@ -17,6 +17,9 @@ rc=0"
 
 lay PortableSidebarTool
 ok fallback "$(run | head -1)" "dir: $d/PortableSidebarTool"
+
+printf '#!/bin/sh\nenv\n' > $d/PortableSidebarTool/$c
+ok duplicate-env "$(FOO=1 foo=2 run | grep -ci -e '^foo=' -e '^rc=0')" 2
 
 lay
 for s in --startup-test --window-test; do
