@@ -36,7 +36,11 @@ static class EngineeringCanvasLauncher {
     }
   }
   /// <summary>
-  /// For example, a"b becomes "a\"b", and an empty argument becomes "".
+  /// For example, a"b becomes "a\"b", and an empty argument becomes "". On Windows a child reads
+  /// backslashes literally unless they come before a quote, so only those are doubled; elsewhere the
+  /// line is split shell-style and every backslash is doubled.
   /// </summary>
-  private static string Quote(string value){return "\""+value.Replace("\\","\\\\").Replace("\"","\\\"")+"\"";}
+  private static string Quote(string value){return "\""+(Environment.OSVersion.Platform==PlatformID.Win32NT
+    ? System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(value,@"(\\*)""","$1$1\\\""),@"(\\+)\z","$1$1")
+    : value.Replace("\\","\\\\").Replace("\"","\\\""))+"\"";}
 }

@@ -7,10 +7,11 @@ lay() { d=$(mktemp -d); cp out/EngineeringCanvasLauncher.exe $d; for s; do mkdir
 run() { (cd /; LD_PRELOAD=$k mono $d/EngineeringCanvasLauncher.exe "$@"; echo "rc=$?"); }
 
 lay 程序组件/PortableSidebarTool PortableSidebarTool
-ok start "$(run 'a"b' '' 'c d')" "dir: $d/程序组件/PortableSidebarTool
+ok start "$(run 'a"b' '' 'c d' '\\s\a\')" "dir: $d/程序组件/PortableSidebarTool
 arg: [a\"b]
 arg: []
 arg: [c d]
+arg: [\\\\s\\a\\]
 QUANSHI_CANVAS_DISPLAY_NAME=工程画布
 QUANSHI_CANVAS_FILES_ROOT=$d/项目文件
 rc=0"
